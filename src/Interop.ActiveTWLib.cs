@@ -71,6 +71,7 @@ public sealed class _DActiveTEvents_SinkHelper : _DActiveTEvents
         [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [return: MarshalAsAttribute(UnmanagedType.BStr)]
         public virtual extern  string GetIPTracers() ;
+        public virtual extern event _DActiveTEvents_TraceEventEventHandler TraceEvent;
     }
     
     /// <summary>
@@ -128,5 +129,18 @@ public sealed class _DActiveTEvents_SinkHelper : _DActiveTEvents
             short EventNo, 
             [MarshalAsAttribute(UnmanagedType.BStr)] 
             string EventText) ;
+    }
+    
+    [ComImportAttribute()]
+    [GuidAttribute("1FD306A9-3B40-4211-9617-1DFF4135FCAA")]
+    [CoClassAttribute(typeof(ActiveTClass))]
+    public interface ActiveT : _DActiveT, _DActiveTEvents_Event {
+    }
+    
+    [ComEventInterfaceAttribute(typeof(_DActiveTEvents), typeof(_DActiveTEvents_EventProvider))]
+    [TypeLibTypeAttribute(TypeLibTypeFlags.FHidden)]
+    [ComVisibleAttribute(false)]
+    public interface _DActiveTEvents_Event {
+        event _DActiveTEvents_TraceEventEventHandler TraceEvent;
     }
 }

@@ -98,6 +98,17 @@ namespace ActiveTWLib
 				Monitor.Exit(this);
 			}
 		}
+		event _DActiveTEvents_TraceEventEventHandler _DActiveTEvents_Event.TraceEvent
+		{
+			add
+			{
+				this.add_TraceEvent(value);
+			}
+			remove
+			{
+				this.remove_TraceEvent(value);
+			}
+		}
 		public _DActiveTEvents_EventProvider(object container)
 		{
 			this.m_ConnectionPointContainer = (IConnectionPointContainer)container;
@@ -106,6 +117,28 @@ namespace ActiveTWLib
 		{
 			this.Finalize();
 			GC.SuppressFinalize(this);
+		}
+		public void Finalize()
+		{
+			Monitor.Enter(this);
+			try
+			{
+				// Releases what is still held, as remove_TraceEvent does for the last handler.
+				if (this.m_ConnectionPoint != null)
+				{
+					foreach (_DActiveTEvents_SinkHelper _DActiveTEvents_SinkHelper in this.m_aEventSinkHelpers)
+					{
+						this.m_ConnectionPoint.Unadvise(_DActiveTEvents_SinkHelper.m_dwCookie);
+					}
+					Marshal.ReleaseComObject(this.m_ConnectionPoint);
+					this.m_ConnectionPoint = null;
+					this.m_aEventSinkHelpers = null;
+				}
+			}
+			finally
+			{
+				Monitor.Exit(this);
+			}
 		}
 		private IConnectionPointContainer m_ConnectionPointContainer;
 		private ArrayList m_aEventSinkHelpers;

@@ -98,12 +98,13 @@ static HRESULT QueryInterface(Iface *i, const GUID *iid, void **out)
 
 static HRESULT NotImplemented(void) { return E_NOTIMPL; }
 
-static Text *find(Control *c, short format)
+/* The link that holds the Format's text, or the empty one at the end where it would go. */
+static Text **find(Control *c, short format)
 {
-    for (Text *t = c->texts; t; t = t->next)
-        if (t->format == format)
-            return t;
-    return NULL;
+    Text **t = &c->texts;
+    while (*t && (*t)->format != format)
+        t = &(*t)->next;
+    return t;
 }
 
 /* _DActiveT: after IUnknown's and IDispatch's entries, Start, Stop, GetData, SetData, GetIPTracers. */
@@ -123,22 +124,19 @@ static short Stop(Iface *i) { (void)i; return 0; }
 
 static BSTR GetData(Iface *i, short format)
 {
-    Text *t = find(i->control, format);
+    Text *t = *find(i->control, format);
     return t ? copy(t->text) : bstr(NULL, 0);
 }
 
 static short SetData(Iface *i, short format, BSTR data)
 {
-    Text *t = find(i->control, format), **last = &i->control->texts;
-    if (!t) {
-        t = calloc(1, sizeof(Text));
-        t->format = format;
-        while (*last)
-            last = &(*last)->next;
-        *last = t;
+    Text **t = find(i->control, format);
+    if (!*t) {
+        *t = calloc(1, sizeof(Text));
+        (*t)->format = format;
     } else
-        freeBstr(t->text);
-    t->text = copy(data);
+        freeBstr((*t)->text);
+    (*t)->text = copy(data);
     return 0;
 }
 

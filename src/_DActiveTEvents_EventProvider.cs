@@ -3,15 +3,13 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Collections;
 using System.Runtime.InteropServices;
 using System.Threading;
-using ActiveTWLib;
 namespace ActiveTWLib
 {
 	internal sealed partial class _DActiveTEvents_EventProvider : _DActiveTEvents_Event, IDisposable
 	{
 		private void Init()
 		{
-			IConnectionPoint connectionPoint = null;
-			Guid gUID_ActiveT_Events_DIID_;
+			Guid eventInterfaceId;
 			byte[] byteArray = new byte[]
 			{
 				9,
@@ -31,9 +29,8 @@ namespace ActiveTWLib
 				153,
 				119
 			};
-			gUID_ActiveT_Events_DIID_ = new Guid(byteArray);
-			this.m_ConnectionPointContainer.FindConnectionPoint(ref gUID_ActiveT_Events_DIID_, out connectionPoint);
-			this.m_ConnectionPoint = (IConnectionPoint)connectionPoint;
+			eventInterfaceId = new Guid(byteArray);
+			this.m_ConnectionPointContainer.FindConnectionPoint(ref eventInterfaceId, out this.m_ConnectionPoint);
 			this.m_aEventSinkHelpers = new ArrayList();
 		}
 		public void add_TraceEvent(_DActiveTEvents_TraceEventEventHandler handler)
@@ -47,14 +44,12 @@ namespace ActiveTWLib
 				{
 					this.Init();
 				}
-				_DActiveTEvents_SinkHelper _DActiveTEvents_SinkHelper = new _DActiveTEvents_SinkHelper();
-				int dwCookie = 0;
+				_DActiveTEvents_SinkHelper sinkHelper = new _DActiveTEvents_SinkHelper();
 				// Each handler gets its own sink and cookie. Advise runs before Add, so if Advise
 				// throws, the list is left unchanged.
-				this.m_ConnectionPoint.Advise(_DActiveTEvents_SinkHelper, out dwCookie);
-				_DActiveTEvents_SinkHelper.m_dwCookie = dwCookie;
-				_DActiveTEvents_SinkHelper.m_TraceEventDelegate = handler;
-				this.m_aEventSinkHelpers.Add(_DActiveTEvents_SinkHelper);
+				this.m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
+				sinkHelper.m_TraceEventDelegate = handler;
+				this.m_aEventSinkHelpers.Add(sinkHelper);
 			}
 			finally
 			{
@@ -73,11 +68,11 @@ namespace ActiveTWLib
 					int count = this.m_aEventSinkHelpers.Count;
 					for (int i = 0; i < count; i++)
 					{
-						_DActiveTEvents_SinkHelper _DActiveTEvents_SinkHelper = (_DActiveTEvents_SinkHelper)this.m_aEventSinkHelpers[i];
-						if (_DActiveTEvents_SinkHelper.m_TraceEventDelegate != null && _DActiveTEvents_SinkHelper.m_TraceEventDelegate.Equals(handler))
+						_DActiveTEvents_SinkHelper sinkHelper = (_DActiveTEvents_SinkHelper)this.m_aEventSinkHelpers[i];
+						if (sinkHelper.m_TraceEventDelegate != null && sinkHelper.m_TraceEventDelegate.Equals(handler))
 						{
 							this.m_aEventSinkHelpers.RemoveAt(i);
-							this.m_ConnectionPoint.Unadvise(_DActiveTEvents_SinkHelper.m_dwCookie);
+							this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
 							// count was read before RemoveAt, so 1 means the list is now empty.
 							// Clearing both fields makes the next add call Init again.
 							if (count == 1)
@@ -126,9 +121,9 @@ namespace ActiveTWLib
 				// Releases what is still held, as remove_TraceEvent does for the last handler.
 				if (this.m_ConnectionPoint != null)
 				{
-					foreach (_DActiveTEvents_SinkHelper _DActiveTEvents_SinkHelper in this.m_aEventSinkHelpers)
+					foreach (_DActiveTEvents_SinkHelper sinkHelper in this.m_aEventSinkHelpers)
 					{
-						this.m_ConnectionPoint.Unadvise(_DActiveTEvents_SinkHelper.m_dwCookie);
+						this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
 					}
 					Marshal.ReleaseComObject(this.m_ConnectionPoint);
 					this.m_ConnectionPoint = null;

@@ -22,12 +22,11 @@ public sealed class _DActiveTEvents_SinkHelper : _DActiveTEvents
     /// The message goes to the subscriber only when a delegate is set. With no subscriber it is
     /// dropped without error.
     /// </summary>
-    public void TraceEvent(short a, string b)
+    public void TraceEvent(short EventNo, string EventText)
     {
-        if ((this.m_TraceEventDelegate != null))
+        if (this.m_TraceEventDelegate != null)
         {
-            this.m_TraceEventDelegate(a, b);
-            return;
+            this.m_TraceEventDelegate(EventNo, EventText);
         }
     }
 
